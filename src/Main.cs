@@ -431,6 +431,7 @@ namespace PacificStandard
                     switch (RobberyIndex)
                     {
                         case 0:
+                            {
                             Checkpoint_Sound = Function.Call<int>(Hash.GET_SOUND_ID);
                             // Sound ids are polled until the game hands out a valid id (not -1).
                             while (Checkpoint_Sound == -1)
@@ -759,6 +760,7 @@ namespace PacificStandard
                                 }
                             }
                             break;
+                            }
                             #region Case5
                         case 5:
                             
@@ -905,7 +907,7 @@ namespace PacificStandard
                                         Script.Yield();
                                     }
                                     Function.Call(Hash.USE_PARTICLE_FX_ASSET, ("pat_heist"));
-                                    Function.Call(Hash.START_NETWORKED_PARTICLE_FX_LOOPED_ON_ENTITY, "scr_heist_ornate_thermal_burn_patch", _thermiteProp, 0, 1.0f, 0, 0, 0, 0, 1065353216, 0, 0, 0);
+                                    _thermalFxHandle = Function.Call<int>(Hash.START_NETWORKED_PARTICLE_FX_LOOPED_ON_ENTITY, "scr_heist_ornate_thermal_burn_patch", _thermiteProp, 0, 1.0f, 0, 0, 0, 0, 1065353216, 0, 0, 0);
                                     Script.Wait(5000);
                                     UI.ShowSubtitle("");
                                     Game.Player.Character.Task.ClearAll();
@@ -987,7 +989,7 @@ namespace PacificStandard
                                         Script.Yield();
                                     }
                                     Function.Call(Hash.USE_PARTICLE_FX_ASSET, ("pat_heist"));
-                                    Function.Call(Hash.START_NETWORKED_PARTICLE_FX_LOOPED_ON_ENTITY, "scr_heist_ornate_thermal_burn_patch", _thermiteProp, 0, 1.0f, 0, 0, 0, 0, 1065353216, 0, 0, 0);
+                                    _thermalFxHandle = Function.Call<int>(Hash.START_NETWORKED_PARTICLE_FX_LOOPED_ON_ENTITY, "scr_heist_ornate_thermal_burn_patch", _thermiteProp, 0, 1.0f, 0, 0, 0, 0, 1065353216, 0, 0, 0);
                                     Script.Wait(5000);
                                     UI.ShowSubtitle("");
                                     Game.Player.Character.Task.ClearAll();
@@ -1031,6 +1033,7 @@ namespace PacificStandard
                         #endregion 
                         #region Case30
                         case 30:
+                            {
                             Function.Call(Hash.PLAY_SOUND_FRONTEND, Checkpoint_Sound, "CHECKPOINT_PERFECT", "HUD_MINI_GAME_SOUNDSET", 1);
                             Model model3 = new Model("hei_p_m_bag_var22_arm_s");
                             model3.Request(250);
@@ -1058,6 +1061,7 @@ namespace PacificStandard
                             Game.Player.WantedLevel = 0;
                             RobberyIndex = 40;
                             break;
+                            }
                         #endregion
                         #region Case40
                         case 40:
@@ -1242,7 +1246,7 @@ namespace PacificStandard
                                         Script.Yield();
                                     }
                                     Function.Call(Hash.USE_PARTICLE_FX_ASSET, ("pat_heist"));
-                                    Function.Call(Hash.START_NETWORKED_PARTICLE_FX_LOOPED_ON_ENTITY, "scr_heist_ornate_thermal_burn_patch", _thermiteProp, 0, 1.0f, 0, 0, 0, 0, 1065353216, 0, 0, 0);
+                                    _thermalFxHandle = Function.Call<int>(Hash.START_NETWORKED_PARTICLE_FX_LOOPED_ON_ENTITY, "scr_heist_ornate_thermal_burn_patch", _thermiteProp, 0, 1.0f, 0, 0, 0, 0, 1065353216, 0, 0, 0);
                                     Script.Wait(5000);
                                     UI.ShowSubtitle("");
                                     Game.Player.Character.Task.ClearAll();
@@ -1609,6 +1613,7 @@ namespace PacificStandard
                     Function.Call(Hash.PLAY_MISSION_COMPLETE_AUDIO, "GENERIC_FAILED");
 
                     RobberyIndex = -1;
+                    active = false;
                 }
                 }
             }
