@@ -239,7 +239,7 @@ namespace StandIn
             string S(int i) => (string)a[i].Value;
             Entity E(int i) => Find(I(i));
             Scene Sc(int i) => Scenes.TryGetValue(I(i), out Scene s) ? s : null;
-            bool Running(int i) => Sc(i) != null && Sc(i).Phase < 1f;
+            bool Running(int scene) => Scenes.TryGetValue(scene, out Scene s) && s.Phase < 1f;
             Movie M(int i) => Movies.TryGetValue(I(i), out Movie m) ? m : null;
 
             switch (hash)
@@ -292,7 +292,7 @@ namespace StandIn
                     Scenes[++LastHandle] = new Scene();
                     return LastHandle;
                 case Hash.IS_SYNCHRONIZED_SCENE_RUNNING:
-                    return Running(0);
+                    return Running(I(0));
                 case Hash.GET_SYNCHRONIZED_SCENE_PHASE:
                     return Sc(0)?.Phase ?? 0f;
                 case Hash.SET_SYNCHRONIZED_SCENE_PHASE:
@@ -323,8 +323,7 @@ namespace StandIn
                     E(0)?.Play(null, null, 0);
                     break;
                 case Hash.IS_ENTITY_PLAYING_ANIM:
-                    return E(0) != null && E(0).AnimDict == S(1) && E(0).AnimClip == S(2)
-                        && (E(0).AnimScene == 0 || Scenes.TryGetValue(E(0).AnimScene, out Scene playing) && playing.Phase < 1f);
+                    return E(0) != null && E(0).AnimDict == S(1) && E(0).AnimClip == S(2) && Running(E(0).AnimScene);
                 case Hash.HAS_ANIM_EVENT_FIRED:
                     return AnimEventFired(E(0), I(1));
 

@@ -86,7 +86,8 @@ namespace PacificStandard.Tests
             return (bars.Select(s => float.Parse(s.Split(',').Last())).ToArray(), Array.FindIndex(bars, s => s.StartsWith("hackingNG/DHCompHi")));
         }
 
-        /// <summary>Waits for the current bar to be inside (or well outside) the window, then releases 201 there.</summary>
+        /// <summary>Waits for the current bar to be inside (or well outside) the window, releases 201 there and
+        /// runs a frame to draw the outcome.</summary>
         public static void ReleaseWhen(bool inside)
         {
             RunUntil(() =>
@@ -95,13 +96,14 @@ namespace PacificStandard.Tests
                 return inside ? y > 0.545f && y < 0.605f : y < 0.5f || y > 0.65f;
             });
             Host.Press(201);
+            Host.RunFrame();
         }
 
         public static void StartHack()
         {
             Host.Goto(HackPanel);
             Host.Press(51);
-            RunUntil(() => Bars().y.Length == 8);
+            RunUntil(() => Sim.Screen.Sprites.Contains("hackingNG/DHMain at 0.5, 0.5"));
         }
 
         public static void Hack()
@@ -148,11 +150,11 @@ namespace PacificStandard.Tests
                 Sim.Log.Clear();
                 Host.Press(201);
                 RunUntil(() => Logged("sound ROBBERY_MONEY_TOTAL (HUD_FRONTEND_CUSTOM_SOUNDSET)") || player.AnimClip == "exit");
+                Host.RunFrame();
                 if (Logged("sound ROBBERY_MONEY_TOTAL (HUD_FRONTEND_CUSTOM_SOUNDSET)"))
                 {
                     takes.Add(Take);
                 }
-                Host.RunFrame();
             }
             RunUntil(() => player.AnimClip == null);
             return takes.ToArray();

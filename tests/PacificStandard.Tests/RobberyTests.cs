@@ -23,7 +23,7 @@ namespace PacificStandard.Tests
             Assert.True(Play.Logged(Checkpoint));
             Assert.Equal("Take out the bank ~r~security guards.", Sim.Subtitle);
             Assert.Empty(Play.All("a_f_y_business_01").Concat(Play.All("a_m_m_business_01")));
-            Assert.Empty(Sim.Entities.Where(e => e.Model == 589738836));
+            Assert.DoesNotContain(Sim.Entities, e => e.Model == 589738836);
             Assert.Empty(Play.All("v_ilev_bk_gate").Concat(Play.All("v_ilev_bk_gate2")));
             Ped[] tellers = Play.All("a_m_y_business_02").Cast<Ped>().ToArray();
             Assert.Equal(4, tellers.Length);
