@@ -42,11 +42,7 @@ namespace GTA
         public Blip CurrentBlip => blip != null && Sim.Blips.Contains(blip) ? blip : null;
         internal bool Exists => Sim.Entities.Contains(this);
 
-        public Blip AddBlip()
-        {
-            CurrentBlip?.Remove();
-            return blip = new Blip(this, Position);
-        }
+        public Blip AddBlip() => blip = new Blip(this, Position);
 
         /// <summary>Removes the entity from the world, with its blip and effects.</summary>
         public void Delete()
