@@ -25,6 +25,8 @@ namespace PacificStandard.Tests
         public static readonly Vector3 Cart2 = new Vector3(262.3633f, 214.0968f, 100.708f);
         public static readonly Vector3 SideExit = new Vector3(260.9478f, 207.6684f, 105.3078f);
 
+        const string Pile = "sound ROBBERY_MONEY_TOTAL (HUD_FRONTEND_CUSTOM_SOUNDSET)";
+
         public static string ShippedIni => File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PacificStandard.ini"));
 
         /// <summary>A new world and a game folder whose scripts/ holds the ini (none when null); Main loaded as the host loads it.</summary>
@@ -92,7 +94,8 @@ namespace PacificStandard.Tests
         {
             RunUntil(() =>
             {
-                float y = Bars().y[Bars().current];
+                var (bars, current) = Bars();
+                float y = bars[current];
                 return inside ? y > 0.545f && y < 0.605f : y < 0.5f || y > 0.65f;
             });
             Host.Press(201);
@@ -149,9 +152,9 @@ namespace PacificStandard.Tests
             {
                 Sim.Log.Clear();
                 Host.Press(201);
-                RunUntil(() => Logged("sound ROBBERY_MONEY_TOTAL (HUD_FRONTEND_CUSTOM_SOUNDSET)") || player.AnimClip == "exit");
+                RunUntil(() => Logged(Pile) || player.AnimClip == "exit");
                 Host.RunFrame();
-                if (Logged("sound ROBBERY_MONEY_TOTAL (HUD_FRONTEND_CUSTOM_SOUNDSET)"))
+                if (Logged(Pile))
                 {
                     takes.Add(Take);
                 }
