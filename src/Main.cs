@@ -1591,6 +1591,39 @@ namespace PacificStandard
                         cashProp.Delete();
                         cashProp.MarkAsNoLongerNeeded();
                     }
+                    // The grab and the hack minigame end here too, as the grab's case 40 and the
+                    // minigame's end leave them, with the bag, laptop and card props gone.
+                    if (bagProp != null)
+                    {
+                        bagProp.Delete();
+                    }
+                    if (_thermiteProp != null)
+                    {
+                        _thermiteProp.Delete();
+                    }
+                    if (_card != null)
+                    {
+                        _card.Delete();
+                    }
+                    Game.Player.Character.Task.ClearAll();
+                    Function.Call(Hash.DISPOSE_SYNCHRONIZED_SCENE, scenegrabbing01);
+                    Function.Call(Hash.DISPOSE_SYNCHRONIZED_SCENE, scenegrabbing02);
+                    grabbingreset = false;
+                    Multiply = 0;
+                    noresets = false;
+                    scenephase = 0f;
+                    firsttime1 = true;
+                    firsttime2 = true;
+                    grabbingscene = -1;
+                    cashgrabbingactive = false;
+                    triggerreset = false;
+                    Function.Call(Hash.DISPLAY_RADAR, true);
+                    if (active2 == true)
+                    {
+                        Function.Call(Hash.STOP_SOUND, MovementSound);
+                        Function.Call(Hash.RELEASE_SOUND_ID, MovementSound);
+                        active2 = false;
+                    }
                     for (int i = 0; i < Cars.Count; i++)
                     {
                         Cars[i].Delete();

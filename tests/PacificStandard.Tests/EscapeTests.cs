@@ -11,6 +11,7 @@ namespace PacificStandard.Tests
         {
             "s_m_m_security_01", "hei_v_ilev_bk_gate_pris", "hei_v_ilev_bk_gate2_pris", "a_m_y_business_02", "police3",
             "ch_prop_ch_cash_trolly_01c", "ch_prop_gold_trolly_01c", "hei_prop_heist_cash_pile", "ch_prop_gold_bar_01a",
+            "hei_p_m_bag_var22_arm_s", "hei_prop_hst_laptop", "hei_prop_heist_card_hack_02",
         };
 
         static void AssertMissionCleared(bool alarm = true)
@@ -63,26 +64,37 @@ namespace PacificStandard.Tests
         [Theory]
         [InlineData("guards")]
         [InlineData("gate")]
+        [InlineData("hack")]
         [InlineData("grab")]
         public void DyingFailsTheRobberyAndANewOneCanBegin(string stage)
         {
             Play.Start();
             Play.Begin();
+            bool vault = stage == "hack" || stage == "grab";
             if (stage == "gate")
             {
                 Play.TakeOutGuards();
                 Host.Goto(Play.FirstGate);
             }
-            if (stage == "grab")
+            if (vault)
             {
                 Play.TakeOutGuards();
                 Play.OpenTellerGates();
+            }
+            if (stage == "hack")
+            {
+                Play.StartHack();
+            }
+            if (stage == "grab")
+            {
                 Play.Hack();
                 Play.OpenVaultGate();
                 Play.StartGrab(Play.Cart1);
                 Host.Press(201);
                 Play.RunUntil(() => Play.Take > 0, 2);
+                int pile = Play.Take;
                 Host.Press(201);
+                Play.RunUntil(() => Play.Take == 2 * pile, 2);
             }
             Game.Player.Money = 7;
             Sim.Log.Clear();
@@ -93,11 +105,24 @@ namespace PacificStandard.Tests
             Assert.True(Play.Logged("mission audio GENERIC_FAILED"));
             AssertMissionCleared(stage != "guards");
             Assert.Equal(7, Game.Player.Money);
+            Assert.Null(Sim.Screen.Help);
+            Assert.Empty(Sim.Screen.Sprites);
+            Assert.Null(Sim.Screen.Movie);
+            Assert.True(Sim.Radar);
+            Assert.Null(Game.Player.Character.AnimClip);
 
             Play.Begin();
 
             Assert.Equal(2, Play.All("s_m_m_security_01").Length);
             Assert.Equal("Take out the bank ~r~security guards.", Sim.Subtitle);
+            if (vault)
+            {
+                Play.TakeOutGuards();
+                Play.OpenTellerGates();
+                Play.Hack();
+                Play.OpenVaultGate();
+                Assert.Equal(0, Play.Take);
+            }
         }
     }
 }
