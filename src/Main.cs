@@ -437,11 +437,13 @@ namespace PacificStandard
                             while (Checkpoint_Sound == -1)
                             {
                                 Script.Wait(0);
+                                Checkpoint_Sound = Function.Call<int>(Hash.GET_SOUND_ID);
                             }
                             Alarm_Sound = Function.Call<int>(Hash.GET_SOUND_ID);
                             while (Alarm_Sound == -1)
                             {
                                 Script.Wait(0);
+                                Alarm_Sound = Function.Call<int>(Hash.GET_SOUND_ID);
                             }
 
                             Function.Call(Hash.PLAY_SOUND_FRONTEND, Checkpoint_Sound, "CHECKPOINT_PERFECT", "HUD_MINI_GAME_SOUNDSET", 1);
@@ -618,6 +620,7 @@ namespace PacificStandard
                             }
 
                             Function.Call(Hash.REQUEST_SCRIPT_AUDIO_BANK, "Alarms", 0, -1);
+                            Function.Call(Hash.RELEASE_SOUND_ID, Alarm_Sound);
                             Alarm_Sound = Function.Call<int>(Hash.GET_SOUND_ID);
                             if (old)
                             {
@@ -1104,6 +1107,7 @@ namespace PacificStandard
                             while (MovementSound == -1)
                             {
                                 Script.Wait(0);
+                                MovementSound = Function.Call<int>(Hash.GET_SOUND_ID);
                             }
 
                             currentbar = 0;
@@ -1420,7 +1424,7 @@ namespace PacificStandard
                         case 130:
                             // Leaving the vault sets the configured wanted level.
                             Game.Player.WantedLevel = wantedlevel;
-                            Function.Call(Hash.SET_MAX_WANTED_LEVEL, 0);
+                            Function.Call(Hash.SET_MAX_WANTED_LEVEL, wantedlevel);
 
                             // Escape triggers near either exit point (within 6 m).
                             if (Game.Player.Character.Position.DistanceTo(new Vector3(235.1483f, 216.8433f, 106.2867f)) < 6f ||
@@ -1527,11 +1531,13 @@ namespace PacificStandard
 
                                 Function.Call(Hash.STOP_SOUND, Alarm_Sound);
                                 Function.Call(Hash.RELEASE_SOUND_ID, Alarm_Sound);
+                                Function.Call(Hash.RELEASE_SOUND_ID, Checkpoint_Sound);
 
                                 Function.Call(Hash.SET_STATE_OF_CLOSEST_DOOR_OF_TYPE, 961976194, _vaultPos.X, _vaultPos.Y, _vaultPos.Z, true, 0f, 0);
                                 DelDuffel();
                                 vaultopened = false;
                                 firsttimevault = false;
+                                Function.Call(Hash.SET_MAX_WANTED_LEVEL, 0);
                                 RobberyIndex = -1;
                                 active = false;
                             }
@@ -1643,6 +1649,7 @@ namespace PacificStandard
 
                     Function.Call(Hash.STOP_SOUND, Alarm_Sound);
                     Function.Call(Hash.RELEASE_SOUND_ID, Alarm_Sound);
+                    Function.Call(Hash.RELEASE_SOUND_ID, Checkpoint_Sound);
                     Function.Call(Hash.PLAY_MISSION_COMPLETE_AUDIO, "GENERIC_FAILED");
 
                     RobberyIndex = -1;
@@ -2009,6 +2016,7 @@ namespace PacificStandard
                     case 15:
                         // The movie is requested once. Case 20 draws the handle every frame.
                         activatescale("HACKING_PC");
+                        Function.Call(Hash.RELEASE_SOUND_ID, MovementSound);
                         MovementSound = Function.Call<int>(Hash.GET_SOUND_ID);
                         Function.Call(Hash.PLAY_SOUND_FRONTEND, MovementSound, "Pin_Movement",
                                         "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);

@@ -33,6 +33,7 @@ namespace PacificStandard.Tests
             Play.RunUntil(() => Sim.Subtitle == "Leave the bank.", 1);
             int take = Play.Take;
             Assert.Equal(3, Game.Player.WantedLevel);
+            Assert.Equal(3, Sim.MaxWanted);
 
             Host.Goto(Play.SideExit);
             Host.RunFrame();
@@ -51,6 +52,7 @@ namespace PacificStandard.Tests
             AssertMissionCleared();
             Assert.Equal(160f, Play.Gate(961976194).Rotation.Z);
             Assert.Equal(take, Game.Player.Money);
+            Assert.Equal(0, Sim.MaxWanted);
             Assert.Equal(new[] { "~g~HEIST SUCCESS", "Money earned  $" + take }, Sim.Screen.Movie.Strings);
             Host.RunSeconds(8);
             Assert.NotNull(Sim.Screen.Movie);
