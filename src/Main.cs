@@ -1651,6 +1651,7 @@ namespace PacificStandard
                     Function.Call(Hash.RELEASE_SOUND_ID, Alarm_Sound);
                     Function.Call(Hash.RELEASE_SOUND_ID, Checkpoint_Sound);
                     Function.Call(Hash.PLAY_MISSION_COMPLETE_AUDIO, "GENERIC_FAILED");
+                    Function.Call(Hash.SET_STATE_OF_CLOSEST_DOOR_OF_TYPE, 961976194, _vaultPos.X, _vaultPos.Y, _vaultPos.Z, true, 0f, 0);
 
                     RobberyIndex = -1;
                     active = false;

@@ -112,6 +112,7 @@ namespace PacificStandard.Tests
             Assert.Null(Sim.Screen.Movie);
             Assert.True(Sim.Radar);
             Assert.Null(Game.Player.Character.AnimClip);
+            Assert.Equal(160f, Play.Gate(961976194).Rotation.Z);
 
             Play.Begin();
 
