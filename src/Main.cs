@@ -1532,6 +1532,7 @@ namespace PacificStandard
                                 Function.Call(Hash.STOP_SOUND, Alarm_Sound);
                                 Function.Call(Hash.RELEASE_SOUND_ID, Alarm_Sound);
                                 Function.Call(Hash.RELEASE_SOUND_ID, Checkpoint_Sound);
+                                Function.Call(Hash.RELEASE_SOUND_ID, Vault_Sound);
 
                                 Function.Call(Hash.SET_STATE_OF_CLOSEST_DOOR_OF_TYPE, 961976194, _vaultPos.X, _vaultPos.Y, _vaultPos.Z, true, 0f, 0);
                                 DelDuffel();
