@@ -130,8 +130,8 @@ namespace PacificStandard
         bool up7 = true;
 
         //Minigame
-        bool active2 = false;
-        int indexx = -1;
+        bool minigameActive = false;
+        int minigameIndex = -1;
         int currentbar = 0;
         float colOneY = 0.40f;
         float colTwoY = 0.40f;
@@ -141,19 +141,19 @@ namespace PacificStandard
         float colSixY = 0.74f;
         float colSevenY = 0.74f;
         float colEightY = 0.74f;
-        int GameTimeReference1 = Game.GameTime;
+        int barHoldUntil = Game.GameTime;
         float cart1phase = 0;
         float cart2phase = 0;
-        private float fLocal_240 = 0.53f;
-        private float fLocal_239 = 0.62f;
-        private bool collumn1 = false;
-        private bool collumn2 = false;
-        private bool collumn3 = false;
-        private bool collumn4 = false;
-        private bool collumn5 = false;
-        private bool collumn6 = false;
-        private bool collumn7 = false;
-        private bool collumn8 = false;
+        private float hitWindowTop = 0.53f;
+        private float hitWindowBottom = 0.62f;
+        private bool column1 = false;
+        private bool column2 = false;
+        private bool column3 = false;
+        private bool column4 = false;
+        private bool column5 = false;
+        private bool column6 = false;
+        private bool column7 = false;
+        private bool column8 = false;
         private bool skip1 = false;
         private bool skip2 = false;
         private bool skip3 = false;
@@ -165,28 +165,28 @@ namespace PacificStandard
         private class SSpriteInfo
         {
             public int Val0;
-            public double Val1;
-            public double Val2;
-            public int Val3;
-            public bool Val4;
-            public SSpriteInfo(int Val0, double Val1, double Val2, int Val3, bool Val4)
+            public double Speed;
+            public double Progress;
+            public int Direction;
+            public bool Moving;
+            public SSpriteInfo(int Val0, double Speed, double Progress, int Direction, bool Moving)
             {
                 this.Val0 = Val0;
-                this.Val1 = Val1;
-                this.Val2 = Val2;
-                this.Val3 = Val3;
-                this.Val4 = Val4;
+                this.Speed = Speed;
+                this.Progress = Progress;
+                this.Direction = Direction;
+                this.Moving = Moving;
             }
         }
         /// <summary>
-        /// Val1 holds the bar's current screen Y.
+        /// A hack bar's current screen Y.
         /// </summary>
         private class SSpriteData
         {
-            public double Val1;
-            public SSpriteData(double Val1)
+            public double Y;
+            public SSpriteData(double Y)
             {
-                this.Val1 = Val1;
+                this.Y = Y;
             }
         }
         List<SSpriteInfo> spriteInfos = new List<SSpriteInfo>();
@@ -407,7 +407,7 @@ namespace PacificStandard
 
             if (active)
             {
-                if (indexx >= 0)
+                if (minigameIndex >= 0)
                 {
                     Function.Call(Hash.DISABLE_CONTROL_ACTION, 2, 27, true);
                     Function.Call(Hash.DISABLE_CONTROL_ACTION, 2, 19, true);
@@ -1076,32 +1076,32 @@ namespace PacificStandard
                         #region Case50
                         // Each hack attempt starts with every bar unlocked and back at the same Y.
                         case 50:
-                            collumn1 = false;
-                            collumn2 = false;
-                            collumn3 = false;
-                            collumn4 = false;
-                            collumn5 = false;
-                            collumn6 = false;
-                            collumn7 = false;
-                            collumn8 = false;
+                            column1 = false;
+                            column2 = false;
+                            column3 = false;
+                            column4 = false;
+                            column5 = false;
+                            column6 = false;
+                            column7 = false;
+                            column8 = false;
 
-                            spriteInfos[0].Val4 = true;
-                            spriteInfos[1].Val4 = true;
-                            spriteInfos[2].Val4 = true;
-                            spriteInfos[3].Val4 = true;
-                            spriteInfos[4].Val4 = true;
-                            spriteInfos[5].Val4 = true;
-                            spriteInfos[6].Val4 = true;
-                            spriteInfos[7].Val4 = true;
+                            spriteInfos[0].Moving = true;
+                            spriteInfos[1].Moving = true;
+                            spriteInfos[2].Moving = true;
+                            spriteInfos[3].Moving = true;
+                            spriteInfos[4].Moving = true;
+                            spriteInfos[5].Moving = true;
+                            spriteInfos[6].Moving = true;
+                            spriteInfos[7].Moving = true;
 
-                            spriteDatas[0].Val1 = 0.4000000059604645;
-                            spriteDatas[1].Val1 = 0.4000000059604645;
-                            spriteDatas[2].Val1 = 0.4000000059604645;
-                            spriteDatas[3].Val1 = 0.4000000059604645;
-                            spriteDatas[4].Val1 = 0.4000000059604645;
-                            spriteDatas[5].Val1 = 0.4000000059604645;
-                            spriteDatas[6].Val1 = 0.4000000059604645;
-                            spriteDatas[7].Val1 = 0.4000000059604645;
+                            spriteDatas[0].Y = 0.4000000059604645;
+                            spriteDatas[1].Y = 0.4000000059604645;
+                            spriteDatas[2].Y = 0.4000000059604645;
+                            spriteDatas[3].Y = 0.4000000059604645;
+                            spriteDatas[4].Y = 0.4000000059604645;
+                            spriteDatas[5].Y = 0.4000000059604645;
+                            spriteDatas[6].Y = 0.4000000059604645;
+                            spriteDatas[7].Y = 0.4000000059604645;
 
                             MovementSound = Function.Call<int>(Hash.GET_SOUND_ID);
                             while (MovementSound == -1)
@@ -1112,8 +1112,8 @@ namespace PacificStandard
 
                             currentbar = 0;
 
-                            active2 = true;
-                            indexx = 15;
+                            minigameActive = true;
+                            minigameIndex = 15;
                             firsttimevault = false;
                             // Sets the start index of the minigame, which begins by loading the
                             // hacking movie.
@@ -1123,7 +1123,7 @@ namespace PacificStandard
                         #endregion
                         #region Case60
                         case 60:
-                            if (active2 == false)
+                            if (minigameActive == false)
                             {
                                 Function.Call(Hash.REQUEST_AMBIENT_AUDIO_BANK, "vault_door", 0, -1);
                                 CreateBlockingHackingScene("exit");
@@ -1625,11 +1625,11 @@ namespace PacificStandard
                     cashgrabbingactive = false;
                     triggerreset = false;
                     Function.Call(Hash.DISPLAY_RADAR, true);
-                    if (active2 == true)
+                    if (minigameActive == true)
                     {
                         Function.Call(Hash.STOP_SOUND, MovementSound);
                         Function.Call(Hash.RELEASE_SOUND_ID, MovementSound);
-                        active2 = false;
+                        minigameActive = false;
                     }
                     for (int i = 0; i < Cars.Count; i++)
                     {
@@ -1997,10 +1997,10 @@ namespace PacificStandard
                 }
                 #endregion
             }
-            if (active2 == true)
+            if (minigameActive == true)
             {
                 #region Minigame
-                switch (indexx)
+                switch (minigameIndex)
                 {
                     case 0:
 
@@ -2012,7 +2012,7 @@ namespace PacificStandard
                     case 10:
                         if (Function.Call<bool>(Hash.HAS_STREAMED_TEXTURE_DICT_LOADED, "hackingNG"))
                         {
-                            indexx = 20;
+                            minigameIndex = 20;
                         }
                         break;
                     case 15:
@@ -2022,25 +2022,25 @@ namespace PacificStandard
                         MovementSound = Function.Call<int>(Hash.GET_SOUND_ID);
                         Function.Call(Hash.PLAY_SOUND_FRONTEND, MovementSound, "Pin_Movement",
                                         "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
-                        spriteInfos[0].Val4 = true;
-                        spriteInfos[1].Val4 = true;
-                        spriteInfos[2].Val4 = true;
-                        spriteInfos[3].Val4 = true;
-                        spriteInfos[4].Val4 = true;
-                        spriteInfos[5].Val4 = true;
-                        spriteInfos[6].Val4 = true;
-                        spriteInfos[7].Val4 = true;
+                        spriteInfos[0].Moving = true;
+                        spriteInfos[1].Moving = true;
+                        spriteInfos[2].Moving = true;
+                        spriteInfos[3].Moving = true;
+                        spriteInfos[4].Moving = true;
+                        spriteInfos[5].Moving = true;
+                        spriteInfos[6].Moving = true;
+                        spriteInfos[7].Moving = true;
 
-                        spriteDatas[0].Val1 = 0.40000000596f;
-                        spriteDatas[1].Val1 = 0.40000000596f;
-                        spriteDatas[2].Val1 = 0.40000000596f;
-                        spriteDatas[3].Val1 = 0.40000000596f;
-                        spriteDatas[4].Val1 = 0.40000000596f;
-                        spriteDatas[5].Val1 = 0.40000000596f;
-                        spriteDatas[6].Val1 = 0.40000000596f;
-                        spriteDatas[7].Val1 = 0.40000000596f;
+                        spriteDatas[0].Y = 0.40000000596f;
+                        spriteDatas[1].Y = 0.40000000596f;
+                        spriteDatas[2].Y = 0.40000000596f;
+                        spriteDatas[3].Y = 0.40000000596f;
+                        spriteDatas[4].Y = 0.40000000596f;
+                        spriteDatas[5].Y = 0.40000000596f;
+                        spriteDatas[6].Y = 0.40000000596f;
+                        spriteDatas[7].Y = 0.40000000596f;
 
-                        indexx = 20;
+                        minigameIndex = 20;
                         break;
                     case 20:
                         Function.Call(Hash.DRAW_SCALEFORM_MOVIE_FULLSCREEN, scaleformloading, 255, 255, 255, 255, 0);
@@ -2051,103 +2051,103 @@ namespace PacificStandard
 
                         for (int i = 0; i < spriteInfos.Count; i++)//Animation movement
                         {
-                            if (spriteInfos[i].Val3 == 1)
+                            if (spriteInfos[i].Direction == 1)
                             {
-                                if (spriteInfos[i].Val2 < 1)
+                                if (spriteInfos[i].Progress < 1)
                                 {
-                                    // Val2 is a bar's progress from 0 to 1, Val1 is its speed and
-                                    // Val3 is its direction (1 up, 0 down). Each step is scaled by
+                                    // Progress runs from 0 to 1, and Direction is 1 for up and 0
+                                    // for down. Each step is scaled by
                                     // frame time, so the speed is the same at any frame rate.
-                                    // Worked example: Val1 = 0.000275 at 60 fps is 0.000275 ×
+                                    // Speed = 0.000275 at 60 fps is 0.000275 ×
                                     // 0.0167 × 25 ≈ 0.000115 per frame, about 145 s for one full
-                                    // sweep. Later bars start with larger Val1 values, so they
+                                    // sweep. Later bars start with larger Speed values, so they
                                     // move faster.
-                                    spriteInfos[i].Val2 += spriteInfos[i].Val1 * Timestep() * 25;
+                                    spriteInfos[i].Progress += spriteInfos[i].Speed * Timestep() * 25;
                                 }
                                 else
                                 {
-                                    spriteInfos[i].Val3 = 0;
+                                    spriteInfos[i].Direction = 0;
                                 }
                             }
-                            else if (spriteInfos[i].Val2 > 0)
+                            else if (spriteInfos[i].Progress > 0)
                             {
-                                spriteInfos[i].Val2 -= spriteInfos[i].Val1 * Timestep() * 25;
+                                spriteInfos[i].Progress -= spriteInfos[i].Speed * Timestep() * 25;
                             }
                             else
                             {
-                                spriteInfos[i].Val3 = 1;
+                                spriteInfos[i].Direction = 1;
                             }
-                            // Only bars still in play (Val4 true) get a new Y from the easing. A
+                            // Only bars still moving (Moving true) get a new Y from the easing. A
                             // locked bar keeps the 0.574 written when it was hit.
-                            if (spriteInfos[i].Val0 == 0 || spriteInfos[i].Val4 == true)
+                            if (spriteInfos[i].Val0 == 0 || spriteInfos[i].Moving == true)
                             {
-                                spriteDatas[i].Val1 = Mathfunc(0.744f, 0.4f, spriteInfos[i].Val2);
+                                spriteDatas[i].Y = Mathfunc(0.744f, 0.4f, spriteInfos[i].Progress);
                             }
 
                         }
                         if (currentbar == 0)
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.35f, spriteDatas[0].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.35f, spriteDatas[0].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         else
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.35f, spriteDatas[0].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.35f, spriteDatas[0].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         if (currentbar == 1)
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.39f, spriteDatas[1].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.39f, spriteDatas[1].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         else
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.39f, spriteDatas[1].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.39f, spriteDatas[1].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         if (currentbar == 2)
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.43f, spriteDatas[2].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.43f, spriteDatas[2].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         else
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.43f, spriteDatas[2].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.43f, spriteDatas[2].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         if (currentbar == 3)
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.47f, spriteDatas[3].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.47f, spriteDatas[3].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         else
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.47f, spriteDatas[3].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.47f, spriteDatas[3].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         if (currentbar == 4)
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.51f, spriteDatas[4].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.51f, spriteDatas[4].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         else
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.51f, spriteDatas[4].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.51f, spriteDatas[4].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         if (currentbar == 5)
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.55f, spriteDatas[5].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.55f, spriteDatas[5].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         else
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.55f, spriteDatas[5].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.55f, spriteDatas[5].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         if (currentbar == 6)
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.59f, spriteDatas[6].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.59f, spriteDatas[6].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         else
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.59f, spriteDatas[6].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.59f, spriteDatas[6].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         if (currentbar == 7)
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.63f, spriteDatas[7].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHCompHi", 0.63f, spriteDatas[7].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         else
                         {
-                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.63f, spriteDatas[7].Val1, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
+                            Function.Call(Hash.DRAW_SPRITE, "hackingNG", "DHComp", 0.63f, spriteDatas[7].Y, 0.4f, 0.4f, 0, 255, 255, 255, 255, 0);
                         }
                         // Input is read from a disabled control, because the hack runs while
                         // normal controls are blocked.
@@ -2155,23 +2155,23 @@ namespace PacificStandard
                         {
                             if (currentbar == 0)
                             {
-                                if (check(spriteDatas[0].Val1) == 1)
+                                if (check(spriteDatas[0].Y) == 1)
                                 {
                                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "Pin_Good",
                                         "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
-                                    collumn1 = true;
-                                    spriteInfos[0].Val4 = false;
-                                    spriteDatas[0].Val1 = 0.574;
+                                    column1 = true;
+                                    spriteInfos[0].Moving = false;
+                                    spriteDatas[0].Y = 0.574;
                                     // The 40 ms hold matters because every currentbar block below
                                     // runs in this same frame. Without it, one key release would
                                     // also be tested against the bar that was just promoted.
-                                    GameTimeReference1 = Game.GameTime + 40;
+                                    barHoldUntil = Game.GameTime + 40;
                                     Function.Call(Hash.STOP_SOUND, MovementSound);
                                     Function.Call(Hash.PLAY_SOUND_FRONTEND, MovementSound, "Pin_Movement",
                                         "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                     currentbar = 1;
                                 }
-                                if (check(spriteDatas[0].Val1) == 0)
+                                if (check(spriteDatas[0].Y) == 0)
                                 {
                                     Function.Call(Hash.PLAY_SOUND_FRONTEND, 2, "Pin_Bad",
                                         "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
@@ -2181,22 +2181,22 @@ namespace PacificStandard
                             {
                                 // Bars 1 to 7 only react once the 40 ms hold has passed. This also
                                 // stops a single release from rippling through several bars.
-                                if (Game.GameTime > GameTimeReference1)
+                                if (Game.GameTime > barHoldUntil)
                                 {
-                                    if (check(spriteDatas[1].Val1) == 1)
+                                    if (check(spriteDatas[1].Y) == 1)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 1, "Pin_Good",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
-                                        collumn2 = true;
-                                        spriteInfos[1].Val4 = false;
-                                        spriteDatas[1].Val1 = 0.574;
-                                        GameTimeReference1 = Game.GameTime + 40;
+                                        column2 = true;
+                                        spriteInfos[1].Moving = false;
+                                        spriteDatas[1].Y = 0.574;
+                                        barHoldUntil = Game.GameTime + 40;
                                         Function.Call(Hash.STOP_SOUND, MovementSound);
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, MovementSound, "Pin_Movement",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 2;
                                     }
-                                    if (check(spriteDatas[1].Val1) == 0)
+                                    if (check(spriteDatas[1].Y) == 0)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 2, "Pin_Bad",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
@@ -2204,207 +2204,207 @@ namespace PacificStandard
                                         // unlocks it, so the player has to hit that one again. A
                                         // miss on bar 0 only plays the sound.
                                         currentbar = 0;
-                                        spriteInfos[0].Val4 = true;
-                                        collumn1 = false;
+                                        spriteInfos[0].Moving = true;
+                                        column1 = false;
                                     }
                                 }
                             }
                             if (currentbar == 2)
                             {
-                                if (Game.GameTime > GameTimeReference1)
+                                if (Game.GameTime > barHoldUntil)
                                 {
-                                    if (check(spriteDatas[2].Val1) == 1)
+                                    if (check(spriteDatas[2].Y) == 1)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 1, "Pin_Good",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
-                                        collumn3 = true;
-                                        spriteInfos[2].Val4 = false;
-                                        spriteDatas[2].Val1 = 0.574;
-                                        GameTimeReference1 = Game.GameTime + 40;
+                                        column3 = true;
+                                        spriteInfos[2].Moving = false;
+                                        spriteDatas[2].Y = 0.574;
+                                        barHoldUntil = Game.GameTime + 40;
                                         Function.Call(Hash.STOP_SOUND, MovementSound);
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, MovementSound, "Pin_Movement",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 3;
                                     }
-                                    if (check(spriteDatas[2].Val1) == 0)
+                                    if (check(spriteDatas[2].Y) == 0)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 2, "Pin_Bad",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 1;
-                                        spriteInfos[1].Val4 = true;
-                                        collumn2 = false;
+                                        spriteInfos[1].Moving = true;
+                                        column2 = false;
                                     }
                                 }
                             }
                             if (currentbar == 3)
                             {
-                                if (Game.GameTime > GameTimeReference1)
+                                if (Game.GameTime > barHoldUntil)
                                 {
-                                    if (check(spriteDatas[3].Val1) == 1)
+                                    if (check(spriteDatas[3].Y) == 1)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 1, "Pin_Good",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
-                                        collumn4 = true;
-                                        spriteInfos[3].Val4 = false;
-                                        spriteDatas[3].Val1 = 0.574;
-                                        GameTimeReference1 = Game.GameTime + 40;
+                                        column4 = true;
+                                        spriteInfos[3].Moving = false;
+                                        spriteDatas[3].Y = 0.574;
+                                        barHoldUntil = Game.GameTime + 40;
                                         Function.Call(Hash.STOP_SOUND, MovementSound);
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, MovementSound, "Pin_Movement",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 4;
                                     }
-                                    if (check(spriteDatas[3].Val1) == 0)
+                                    if (check(spriteDatas[3].Y) == 0)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 2, "Pin_Bad",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 2;
-                                        spriteInfos[2].Val4 = true;
-                                        collumn3 = false;
+                                        spriteInfos[2].Moving = true;
+                                        column3 = false;
                                     }
                                 }
                             }
                             if (currentbar == 4)
                             {
-                                if (Game.GameTime > GameTimeReference1)
+                                if (Game.GameTime > barHoldUntil)
                                 {
-                                    if (check(spriteDatas[4].Val1) == 1)
+                                    if (check(spriteDatas[4].Y) == 1)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 1, "Pin_Good",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
-                                        collumn5 = true;
-                                        spriteInfos[4].Val4 = false;
-                                        spriteDatas[4].Val1 = 0.574;
-                                        GameTimeReference1 = Game.GameTime + 40;
+                                        column5 = true;
+                                        spriteInfos[4].Moving = false;
+                                        spriteDatas[4].Y = 0.574;
+                                        barHoldUntil = Game.GameTime + 40;
                                         Function.Call(Hash.STOP_SOUND, MovementSound);
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, MovementSound, "Pin_Movement",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 5;
                                     }
-                                    if (check(spriteDatas[4].Val1) == 0)
+                                    if (check(spriteDatas[4].Y) == 0)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 2, "Pin_Bad",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 3;
-                                        spriteInfos[3].Val4 = true;
-                                        collumn4 = false;
+                                        spriteInfos[3].Moving = true;
+                                        column4 = false;
                                     }
                                 }
                             }
                             if (currentbar == 5)
                             {
-                                if (Game.GameTime > GameTimeReference1)
+                                if (Game.GameTime > barHoldUntil)
                                 {
-                                    if (check(spriteDatas[5].Val1) == 1)
+                                    if (check(spriteDatas[5].Y) == 1)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 1, "Pin_Good",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
-                                        collumn6 = true;
-                                        spriteInfos[5].Val4 = false;
-                                        spriteDatas[5].Val1 = 0.574;
-                                        GameTimeReference1 = Game.GameTime + 40;
+                                        column6 = true;
+                                        spriteInfos[5].Moving = false;
+                                        spriteDatas[5].Y = 0.574;
+                                        barHoldUntil = Game.GameTime + 40;
                                         Function.Call(Hash.STOP_SOUND, MovementSound);
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, MovementSound, "Pin_Movement",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 6;
                                     }
-                                    if (check(spriteDatas[5].Val1) == 0)
+                                    if (check(spriteDatas[5].Y) == 0)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 2, "Pin_Bad",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 4;
-                                        spriteInfos[4].Val4 = true;
-                                        collumn5 = false;
+                                        spriteInfos[4].Moving = true;
+                                        column5 = false;
                                     }
                                 }
                             }
                             if (currentbar == 6)
                             {
-                                if (Game.GameTime > GameTimeReference1)
+                                if (Game.GameTime > barHoldUntil)
                                 {
-                                    if (check(spriteDatas[6].Val1) == 1)
+                                    if (check(spriteDatas[6].Y) == 1)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 1, "Pin_Good",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
-                                        collumn7 = true;
-                                        spriteInfos[6].Val4 = false;
-                                        spriteDatas[6].Val1 = 0.574;
-                                        GameTimeReference1 = Game.GameTime + 40;
+                                        column7 = true;
+                                        spriteInfos[6].Moving = false;
+                                        spriteDatas[6].Y = 0.574;
+                                        barHoldUntil = Game.GameTime + 40;
                                         Function.Call(Hash.STOP_SOUND, MovementSound);
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, MovementSound, "Pin_Movement",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 7;
                                     }
-                                    if (check(spriteDatas[6].Val1) == 0)
+                                    if (check(spriteDatas[6].Y) == 0)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 2, "Pin_Bad",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 5;
-                                        spriteInfos[5].Val4 = true;
-                                        collumn6 = false;
+                                        spriteInfos[5].Moving = true;
+                                        column6 = false;
                                     }
                                 }
                             }
                             if (currentbar == 7)
                             {
-                                if (Game.GameTime > GameTimeReference1)
+                                if (Game.GameTime > barHoldUntil)
                                 {
                                     // The last bar leaves currentbar at 7 and releases the
                                     // movement sound. Completion is then picked up by the
                                     // all-columns check below.
-                                    if (check(spriteDatas[7].Val1) == 1)
+                                    if (check(spriteDatas[7].Y) == 1)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 1, "Pin_Good",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
-                                        collumn8 = true;
-                                        spriteInfos[7].Val4 = false;
-                                        spriteDatas[7].Val1 = 0.574;
+                                        column8 = true;
+                                        spriteInfos[7].Moving = false;
+                                        spriteDatas[7].Y = 0.574;
                                         Function.Call(Hash.STOP_SOUND, MovementSound);
                                         Function.Call(Hash.RELEASE_SOUND_ID, MovementSound);
                                     }
-                                    if (check(spriteDatas[7].Val1) == 0)
+                                    if (check(spriteDatas[7].Y) == 0)
                                     {
                                         Function.Call(Hash.PLAY_SOUND_FRONTEND, 2, "Pin_Bad",
                                             "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
                                         currentbar = 6;
-                                        collumn7 = false;
-                                        spriteInfos[6].Val4 = true;
+                                        column7 = false;
+                                        spriteInfos[6].Moving = true;
                                     }
                                 }
                             }
                         }
                         // The hack succeeds only when all eight columns are locked. Clearing
-                        // active2 here is what case 60 of the robbery waits for.
-                        if (collumn1 == true && collumn2 == true && collumn3 == true && collumn4 == true
-                            && collumn5 == true && collumn6 == true && collumn7 == true && collumn8 == true)
+                        // minigameActive here is what case 60 of the robbery waits for.
+                        if (column1 == true && column2 == true && column3 == true && column4 == true
+                            && column5 == true && column6 == true && column7 == true && column8 == true)
                         {
                             Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "Hack_Success",
                                         "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
-                            active2 = false;
-                            spriteInfos[0].Val4 = true;
-                            spriteInfos[1].Val4 = true;
-                            spriteInfos[2].Val4 = true;
-                            spriteInfos[3].Val4 = true;
-                            spriteInfos[4].Val4 = true;
-                            spriteInfos[5].Val4 = true;
-                            spriteInfos[6].Val4 = true;
-                            spriteInfos[7].Val4 = true;
+                            minigameActive = false;
+                            spriteInfos[0].Moving = true;
+                            spriteInfos[1].Moving = true;
+                            spriteInfos[2].Moving = true;
+                            spriteInfos[3].Moving = true;
+                            spriteInfos[4].Moving = true;
+                            spriteInfos[5].Moving = true;
+                            spriteInfos[6].Moving = true;
+                            spriteInfos[7].Moving = true;
 
-                            spriteDatas[0].Val1 = 0.40000000596f;
-                            spriteDatas[1].Val1 = 0.40000000596f;
-                            spriteDatas[2].Val1 = 0.40000000596f;
-                            spriteDatas[3].Val1 = 0.40000000596f;
-                            spriteDatas[4].Val1 = 0.40000000596f;
-                            spriteDatas[5].Val1 = 0.40000000596f;
-                            spriteDatas[6].Val1 = 0.40000000596f;
-                            spriteDatas[7].Val1 = 0.40000000596f;
-                            collumn1 = false;
-                            collumn2 = false;
-                            collumn3 = false;
-                            collumn4 = false;
-                            collumn5 = false;
-                            collumn6 = false;
-                            collumn7 = false;
-                            collumn8 = false;
+                            spriteDatas[0].Y = 0.40000000596f;
+                            spriteDatas[1].Y = 0.40000000596f;
+                            spriteDatas[2].Y = 0.40000000596f;
+                            spriteDatas[3].Y = 0.40000000596f;
+                            spriteDatas[4].Y = 0.40000000596f;
+                            spriteDatas[5].Y = 0.40000000596f;
+                            spriteDatas[6].Y = 0.40000000596f;
+                            spriteDatas[7].Y = 0.40000000596f;
+                            column1 = false;
+                            column2 = false;
+                            column3 = false;
+                            column4 = false;
+                            column5 = false;
+                            column6 = false;
+                            column7 = false;
+                            column8 = false;
                             currentbar = 0;
                         }
                         break;
@@ -2532,12 +2532,12 @@ namespace PacificStandard
             }
         }
 
-        private int check(double name)
+        private int check(double barY)
         {
             // A bar counts as a hit only when its screen Y lies inside the closed window [0.53,
             // 0.62]. The value 0.574 that a locked bar is set to falls inside this window, so a
             // locked bar always passes check.
-            if (name >= fLocal_240 && name <= fLocal_239)
+            if (barY >= hitWindowTop && barY <= hitWindowBottom)
             {
                 return 1;
             }
