@@ -262,8 +262,8 @@ namespace PacificStandard
 
             // old is set when the mpheist3 content is absent. The mission then always uses the
             // older cash trolley, and the gold option is never offered.
-            bool gxd = Function.Call<bool>(Hash.IS_DLC_PRESENT, Function.Call<int>(Hash.GET_HASH_KEY, "mpheist3"));
-            if (gxd == false)
+            bool heist3Present = Function.Call<bool>(Hash.IS_DLC_PRESENT, Function.Call<int>(Hash.GET_HASH_KEY, "mpheist3"));
+            if (heist3Present == false)
             {
                 old = true;
             }
@@ -397,10 +397,7 @@ namespace PacificStandard
                     }
                     break;
                 case 3:
-                    int boobcheese = Scale;
-                    // The handle is copied into a local because the release call takes it as an
-                    // output argument.
-                    Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, new OutputArgument(boobcheese));
+                    Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, new OutputArgument(Scale));
                     Passed_Index = -1;
                     break;
             }
@@ -488,12 +485,12 @@ namespace PacificStandard
                                 {
                                     while (!model3.IsLoaded) Script.Wait(50);
 
-                                    Ped guard3 = World.CreatePed(model3, TellerLocations[da], 157);
-                                    guard3.CanBeTargetted = false;
-                                    guard3.IsPersistent = true;
-                                    guard3.RandomizeOutfit();
-                                    Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, guard3, "WORLD_HUMAN_CLIPBOARD", TellerLocations[da].X, TellerLocations[da].Y, TellerLocations[da].Z, 157f, -1, 0, 1);
-                                    Tellers.Add(guard3);
+                                    Ped teller = World.CreatePed(model3, TellerLocations[da], 157);
+                                    teller.CanBeTargetted = false;
+                                    teller.IsPersistent = true;
+                                    teller.RandomizeOutfit();
+                                    Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, teller, "WORLD_HUMAN_CLIPBOARD", TellerLocations[da].X, TellerLocations[da].Y, TellerLocations[da].Z, 157f, -1, 0, 1);
+                                    Tellers.Add(teller);
                                 }
                             }
 
@@ -531,12 +528,12 @@ namespace PacificStandard
                                 {
                                     while (!model2.IsLoaded) Script.Wait(50);
 
-                                    Ped guard2 = World.CreatePed(model2, HostageLocations[da], 0f);
-                                    guard2.CanBeTargetted = false;
-                                    guard2.IsPersistent = true;
-                                    guard2.RandomizeOutfit();
-                                    Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, guard2, "PROP_HUMAN_STAND_IMPATIENT", guard2.Position.X, guard2.Position.Y, guard2.Position.Z, 0f, -1, 0, 0);
-                                    Hostages.Add(guard2);
+                                    Ped hostage = World.CreatePed(model2, HostageLocations[da], 0f);
+                                    hostage.CanBeTargetted = false;
+                                    hostage.IsPersistent = true;
+                                    hostage.RandomizeOutfit();
+                                    Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, hostage, "PROP_HUMAN_STAND_IMPATIENT", hostage.Position.X, hostage.Position.Y, hostage.Position.Z, 0f, -1, 0, 0);
+                                    Hostages.Add(hostage);
                                 }
                             }
                             
@@ -1462,10 +1459,10 @@ namespace PacificStandard
                             }
                             for (int i = 0; i < CopLocations.Count; i++)
                             {
-                                Ped blub = World.CreatePed(PedHash.Cop01SMY, CopLocations[i]);
-                                blub.Weapons.Give(WeaponHash.Pistol, 100, false, true);
-                                Function.Call(Hash.SET_PED_AS_COP, blub, true);
-                                blub.MarkAsNoLongerNeeded();
+                                Ped cop = World.CreatePed(PedHash.Cop01SMY, CopLocations[i]);
+                                cop.Weapons.Give(WeaponHash.Pistol, 100, false, true);
+                                Function.Call(Hash.SET_PED_AS_COP, cop, true);
+                                cop.MarkAsNoLongerNeeded();
                             }
                             cowerhostages = false;
                             RobberyIndex = 140;
@@ -2574,12 +2571,12 @@ namespace PacificStandard
             Function.Call(Hash.END_TEXT_COMMAND_DISPLAY_TEXT, x, y, 0.1);
         }
 
-        private void drawNumber(int moneh, float x, float y, float scale, int r, int g, int b)
+        private void drawNumber(int amount, float x, float y, float scale, int r, int g, int b)
         {
             // Uses the ESDOLLA text label, with the take passed in as an integer component.
             Function.Call(Hash.BEGIN_TEXT_COMMAND_DISPLAY_TEXT, "ESDOLLA");
-            Function.Call(Hash.ADD_TEXT_COMPONENT_INTEGER, moneh);
-            Function.Call(Hash.ADD_TEXT_COMPONENT_FORMATTED_INTEGER, moneh, 1);
+            Function.Call(Hash.ADD_TEXT_COMPONENT_INTEGER, amount);
+            Function.Call(Hash.ADD_TEXT_COMPONENT_FORMATTED_INTEGER, amount, 1);
             Function.Call(Hash.SET_TEXT_COLOUR, r, g, b, 255);
             Function.Call(Hash.SET_TEXT_WRAP, 0.0f, scale);
             Function.Call(Hash.END_TEXT_COMMAND_DISPLAY_TEXT, x, y, 0.1);
