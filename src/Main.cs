@@ -419,7 +419,7 @@ namespace PacificStandard
                 // The take counter is drawn from the grabbing stage (110) onward.
                 if (RobberyIndex >= 110)
                 {
-                    drawSprite2("timerbars", "all_black_bg", 0.890f, 0.970f, 0.210f, 0.040f);
+                    drawSprite("timerbars", "all_black_bg", 0.890f, 0.970f, 0.210f, 0.040f);
                     drawText("TAKE", 0.880f, 0.961f, 0.3f, 255, 255, 255);
                     drawNumber(take, 0.915f, 0.952f, 0.48f, 114, 204, 114);
                 }
@@ -2044,7 +2044,7 @@ namespace PacificStandard
                         Function.Call(Hash.CALL_SCALEFORM_MOVIE_METHOD_WITH_NUMBER, scaleformloading, "SET_BACKGROUND", 4f, -1082130432, -1082130432, -1082130432, -1082130432);
                         Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
 
-                        drawSprite2("hackingNG", "DHMain", 0.5f, 0.5f, 0.731f, 1.306f, 255, 255, 255, 255);
+                        drawSprite("hackingNG", "DHMain", 0.5f, 0.5f, 0.731f, 1.306f, 255, 255, 255, 255);
 
                         for (int i = 0; i < spriteInfos.Count; i++)//Animation movement
                         {
@@ -2078,7 +2078,7 @@ namespace PacificStandard
                             // locked bar keeps the 0.574 written when it was hit.
                             if (spriteInfos[i].Val0 == 0 || spriteInfos[i].Moving == true)
                             {
-                                spriteDatas[i].Y = Mathfunc(0.744f, 0.4f, spriteInfos[i].Progress);
+                                spriteDatas[i].Y = Ease(0.744f, 0.4f, spriteInfos[i].Progress);
                             }
 
                         }
@@ -2457,27 +2457,26 @@ namespace PacificStandard
             }
         }
 
-        public double Mathfunc2(double arg1)
+        public double ToDegrees(double radians)
         {
             // Multiplies by 57.29578, the number of degrees in one radian.
-            return arg1 * 57.29578;
+            return radians * 57.29578;
         }
 
-        public double Mathfunc(float arg1, float arg2, double arg3)
+        public double Ease(float from, float to, double progress)
         {
-            // Cosine easing from arg1 to arg2, with arg3 as progress from 0 to 1. v12 runs from 0
-            // to 1, so the result blends arg1 into arg2. Worked example: arg3 = 0 gives cos(0) =
-            // 1, so v12 = 0 and the call returns arg1 (0.744, the low end of a bar's travel).
-            // Mathfunc2 scales the angle by 57.29578 before it reaches Math.Cos, so the curve is
+            // Cosine easing between from and to, with progress running from 0 to 1. blend runs
+            // from 0 to 1, so the result blends from into to. progress = 0 gives cos(0) = 1, so
+            // blend = 0 and the call returns from (0.744, the low end of a bar's travel).
+            // ToDegrees scales the angle by 57.29578 before it reaches Math.Cos, so the curve is
             // not a plain half-wave over 0..1.
-            double v12 = (1d - Math.Cos(Mathfunc2(arg3 * 3.141593))) * 0.5;
-            return arg1 * (1d - v12) + arg2 * v12;
+            double blend = (1d - Math.Cos(ToDegrees(progress * 3.141593))) * 0.5;
+            return from * (1d - blend) + to * blend;
         }
 
         private void CreateBlockingHackingScene(string name)
         {
             var origin = new Vector3(252.8668f, 228.5071f, 102.0883f);
-            Model test = new Model("hei_prop_hei_securitypanel");
             var pos = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, origin.X, origin.Y, origin.Z, 0f, 0f, 73.15f, 2);
             Function.Call(Hash.TASK_SYNCHRONIZED_SCENE, Game.Player.Character, pos, LoadDict("anim@heists@ornate_bank@hack"), "hack_" + name, 1f, -1f, 3341, 16,
                         1148846080, 0);
@@ -2518,7 +2517,7 @@ namespace PacificStandard
             Function.Call(Hash.END_TEXT_COMMAND_DISPLAY_HELP, 0, 0, 1, -1);
         }
 
-        private void drawSprite2(string textureDict, string textureName, float screenX, float screenY, float width, float height, int r, int g, int b, int alpha)
+        private void drawSprite(string textureDict, string textureName, float screenX, float screenY, float width, float height, int r, int g, int b, int alpha)
         {
             // The texture dictionary is requested every call, and nothing is drawn until it has
             // loaded.
@@ -2553,7 +2552,7 @@ namespace PacificStandard
             return 0;
         }
 
-        private void drawSprite2(string textureDict, string textureName, float screenX, float screenY, float width, float height)
+        private void drawSprite(string textureDict, string textureName, float screenX, float screenY, float width, float height)
         {
             Function.Call(Hash.REQUEST_STREAMED_TEXTURE_DICT, textureDict, 0);
             if (Function.Call<bool>(Hash.HAS_STREAMED_TEXTURE_DICT_LOADED, textureDict))
