@@ -1176,7 +1176,7 @@ namespace PacificStandard
                         case 70:
                             UI.ShowSubtitle("Wait for the vault to open.");
                             // The vault door turns 0.65 degrees per tick until it is at 10 degrees
-                            // or below, then it is snapped to 9.3. Worked example: from 160
+                            // or below, then it is snapped to 9.3. From 160
                             // degrees that takes about 231 ticks.
                             if (VaultDoor.Rotation.Z > 10f)
                             {
@@ -1860,7 +1860,7 @@ namespace PacificStandard
                             if (Function.Call<bool>(Hash.HAS_ANIM_EVENT_FIRED, Game.Player.Character, Function.Call<int>(Hash.GET_HASH_KEY, "RELEASE_CASH_DESTROY")))
                             {
                                 // Every release event pays one pile (pilevalue) and consumes one
-                                // queued grab. Worked example: cash at 55500 per pile, with three
+                                // queued grab. Cash at 55500 per pile, with three
                                 // taps, adds 166500 to take.
                                 Multiply -= 1;
                                 triggerreset = true;
