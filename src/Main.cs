@@ -1986,7 +1986,6 @@ namespace PacificStandard
                             grabbingscene = -1;
                             cashgrabbingactive = false;
                             triggerreset = false;
-                            grabbingscene = -1;
                             Function.Call(Hash.DISPLAY_RADAR, true);
                             AddDuffel();
                         }
